@@ -431,7 +431,7 @@ namespace CatLock {
 			// 
 			this.RegisterButton.Anchor = System.Windows.Forms.AnchorStyles.None;
 			this.RegisterButton.BackColor = System.Drawing.Color.Transparent;
-			this.RegisterButton.Image = ((System.Drawing.Image)(KeyNames.RegisterImage));
+			this.RegisterButton.Image = ((System.Drawing.Image)(Properties.Resources.RegisterImage));
 			this.RegisterButton.Location = new System.Drawing.Point(234, 297);
 			this.RegisterButton.Name = "RegisterButton";
 			this.RegisterButton.Size = new System.Drawing.Size(200, 60);
@@ -451,7 +451,7 @@ namespace CatLock {
 			// TextBox
 			// 
 			this.TextBox.BackColor = System.Drawing.Color.Transparent;
-			this.TextBox.Image = ((System.Drawing.Image)(KeyNames.TextBoxImage));
+			this.TextBox.Image = ((System.Drawing.Image)(Properties.Resources.TextBoxImage));
 			this.TextBox.Location = new System.Drawing.Point(234, 228);
 			this.TextBox.Name = "TextBox";
 			this.TextBox.Size = new System.Drawing.Size(200, 60);

@@ -59,7 +59,9 @@ public class SystemTray : Form
 		
 		form.fontManager = @global.fontManager;
 		
-		Application.Run(form);
+		// Run with no main form: under Mono a main form that never shows keeps a paint pending that
+		// starves the message loop, so no timer ticks. Exit still ends this loop.
+		Application.Run();
 	}
 
 	/// <summary>

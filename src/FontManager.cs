@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Text;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace CatLock
+{
+	/// <summary>
+	/// Loads the fonts of the resources into one collection, and keeps for each font type the
+	/// family that its own resource loaded.
+	/// </summary>
+	public class FontManager
+	{
+		public enum FontType {Light, Book, Regular, Bold, Black};
+
+		public PrivateFontCollection fonts = new PrivateFontCollection();
+
+		private Dictionary<FontType, PrivateFontCollection> fontsByType = new Dictionary<FontType, PrivateFontCollection>();
+
+		public FontManager()
+		{
+			Console.WriteLine("FontManager(): init");
+
+			loadFont(FontType.Light, Properties.Resources.VAG_Rounded_Light);
+			loadFont(FontType.Book, Properties.Resources.VAG_Round_Book);
+			loadFont(FontType.Regular, Properties.Resources.VAG_Round_Regular);
+			loadFont(FontType.Bold, Properties.Resources.VAG_Rounded_Bold);
+			loadFont(FontType.Black, Properties.Resources.VAG_Rounded_Black);
+		}
+
+		private void loadFont(FontType type, byte[] font)
+		{
+			// The collections point at this memory rather than copying it, so it is never freed.
+			IntPtr memory = Marshal.AllocCoTaskMem(font.Length);
+			Marshal.Copy(font, 0, memory, font.Length);
+			fonts.AddMemoryFont(memory, font.Length);
+
+			PrivateFontCollection own = new PrivateFontCollection();
+			own.AddMemoryFont(memory, font.Length);
+			fontsByType[type] = own;
+		}
+
+		public Font makeFont(FontType type, float size)
+		{
+			FontFamily family = fontsByType[type].Families[0];
+
+			// libgdiplus (Mono) draws no text in a family of a private collection, so the same family
+			// installed on the system is used where there is one.
+			foreach (FontFamily installed in FontFamily.Families)
+			{
+				if (installed.Name == family.Name)
+				{
+					return new Font(installed, size);
+				}
+			}
+			return new Font(family, size);
+		}
+
+		public void setFont(Control control, FontType type)
+		{
+			control.Font = makeFont(type, control.Font.Size);
+		}
+	}
+}
