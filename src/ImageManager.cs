@@ -15,7 +15,7 @@ namespace CatLock
 
 		public ImageManager()
 		{
-			string folder = Path.Combine(Path.GetDirectoryName(typeof(ImageManager).Assembly.Location), "cat");
+			string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cat");
 			frames = Directory.GetFiles(folder, "*.png");
 			Array.Sort(frames, StringComparer.Ordinal);
 		}

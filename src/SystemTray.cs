@@ -281,6 +281,9 @@ public class SystemTray : Form
 	{
 		Console.WriteLine("SystemTray(): exit_application(object Sender, EventArgs e)");
 		
+		// Nothing disposes the hidden tray form, and under Mono the icon is not in its components
+		// either: left to its finalizer, the icon hangs the exit.
+		notifyIcon1.Dispose();
     	Application.Exit();
   	}
    
