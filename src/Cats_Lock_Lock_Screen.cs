@@ -25,6 +25,7 @@ namespace CatLock {
 
 			this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(158)))), ((int)(((byte)(24)))), ((int)(((byte)(135)))));
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+			// Manual keeps the bounds that SystemTray sets before showing the screen.
 			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.ShowInTaskbar = false;
 			this.TopMost = true;
@@ -43,10 +44,7 @@ namespace CatLock {
 		{
 			Console.WriteLine("Cats_Lock_Lock_Screen(): showScreen()");
 
-			// Showing the form may move it, so the bounds that SystemTray set are put back after.
-			Rectangle bounds = this.Bounds;
 			this.Show();
-			this.Bounds = bounds;
 			this.Logo.Location = new Point((this.ClientSize.Width - this.Logo.Width) / 2, (this.ClientSize.Height - this.Logo.Height) / 2);
 			this.Activate();
 

@@ -121,11 +121,10 @@ namespace CatLock
 		/// </summary>
 		private void keyEvent(Keys key, bool down)
 		{
-			string name = getNameFromKey(key);
 			if (!down)
 			{
 				keysDown.Remove(key);
-				if (trigger_names.Contains(name) && OnKeysReleased != null)
+				if (trigger_names.Contains(getNameFromKey(key)) && OnKeysReleased != null)
 				{
 					OnKeysReleased();
 				}
