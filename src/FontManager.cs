@@ -17,7 +17,12 @@ namespace CatLock
 
 		public PrivateFontCollection fonts = new PrivateFontCollection();
 
-		private Dictionary<FontType, PrivateFontCollection> fontsByType = new Dictionary<FontType, PrivateFontCollection>();
+		private Dictionary<FontType, FontFamily> families = new Dictionary<FontType, FontFamily>();
+
+		// Each resource's own collection, kept for as long as the family it loaded may be used.
+		private List<PrivateFontCollection> ownFonts = new List<PrivateFontCollection>();
+
+		private FontFamily[] installedFamilies = FontFamily.Families;
 
 		public FontManager()
 		{
@@ -39,23 +44,23 @@ namespace CatLock
 
 			PrivateFontCollection own = new PrivateFontCollection();
 			own.AddMemoryFont(memory, font.Length);
-			fontsByType[type] = own;
+			ownFonts.Add(own);
+			families[type] = own.Families[0];
+
+			// libgdiplus (Mono) draws no text in a family of a private collection, so the same family
+			// installed on the system is used where there is one.
+			foreach (FontFamily installed in installedFamilies)
+			{
+				if (installed.Name == families[type].Name)
+				{
+					families[type] = installed;
+				}
+			}
 		}
 
 		public Font makeFont(FontType type, float size)
 		{
-			FontFamily family = fontsByType[type].Families[0];
-
-			// libgdiplus (Mono) draws no text in a family of a private collection, so the same family
-			// installed on the system is used where there is one.
-			foreach (FontFamily installed in FontFamily.Families)
-			{
-				if (installed.Name == family.Name)
-				{
-					return new Font(installed, size);
-				}
-			}
-			return new Font(family, size);
+			return new Font(families[type], size);
 		}
 
 		public void setFont(Control control, FontType type)
