@@ -56,8 +56,8 @@ namespace CatLock {
 			@global.fontManager.setFont(Hint, FontManager.FontType.Book);			
 
 
-			// The handler is added again on each box focus and removed on lost focus or save, so
-			// repeated focus events can attach it more than once.
+			// The handler is added again on each box focus, after removing any copy already there, and
+			// removed on lost focus or save, so it is attached at most once.
 			@global.interceptKeys.OnKeyPress += updateTextBox;
 			
 			RegisterButton.MouseClick += goToAck;
@@ -138,12 +138,18 @@ namespace CatLock {
 			// The resource image is cloned before drawing so the text does not pile up on the
 			// shared bitmap across redraws.
 			Image img = (Image)im.Clone();
-			Graphics g = Graphics.FromImage(img);
-				
-			// The point is the box centre, e.g. (100, 30) for the 200x60 box, and the centered
-			// StringFormat makes the text sit on that point rather than start there.
-			g.DrawString(text, font, Brushes.White, new PointF(box.Size.Width / 2, box.Size.Height / 2), stringFormat);
+			using (Graphics g = Graphics.FromImage(img))
+			{
+				// The point is the box centre, e.g. (100, 30) for the 200x60 box, and the centered
+				// StringFormat makes the text sit on that point rather than start there.
+				g.DrawString(text, font, Brushes.White, new PointF(box.Size.Width / 2, box.Size.Height / 2), stringFormat);
+			}
+			Image previous = box.Image;
 			box.Image = img;
+			if (previous != null)
+			{
+				previous.Dispose();
+			}
 		}
 
 		private void updateTextBox(Keys key) 
@@ -195,6 +201,7 @@ namespace CatLock {
 			Font font = @global.fontManager.makeFont(FontManager.FontType.Light, 40F);
 			
 			DrawTextOnPictureBox(TextBox, im, keytext, font, stringFormat);
+			font.Dispose();
 		}
 		
 		
@@ -219,6 +226,7 @@ namespace CatLock {
 		{
 			Console.WriteLine("RegisterForm(): boxFocus()");
 		
+			@global.interceptKeys.OnKeyPress -= updateTextBox;
 			@global.interceptKeys.OnKeyPress += updateTextBox;
 
 			// This starts a new list, which drops the shared trigger_names reference set in the

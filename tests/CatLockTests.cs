@@ -45,7 +45,8 @@ namespace CatLock.Tests
 		public void RegisterSavesTheTypedKeysAndShowsTheirInstructions()
 		{
 			RegisterForm form = Program.Run(() => { @global.sysTray.showRegisterForm(); return @global.sysTray.registerForm; });
-			Control box = form.Controls["TextBox"], button = form.Controls["RegisterButton"], instructions = form.Controls["Instructions"];
+			PictureBox box = (PictureBox)form.Controls["TextBox"];
+			Control button = form.Controls["RegisterButton"], instructions = form.Controls["Instructions"];
 
 			Program.Click(box);
 			Program.Click(button);
@@ -57,6 +58,10 @@ namespace CatLock.Tests
 			Assert.True(Program.WaitFor(() => instructions.Visible));
 			Assert.Equal("To activate Cats Lock, press Ctrl + F5\nTo deactivate, press Ctrl + F5", Program.Run(() => instructions.Text));
 			Assert.Equal(new List<string> { "Ctrl", "F5" }, Program.Run(() => @global.interceptKeys.trigger_names));
+			// Once the keys are saved, further key presses leave the disposed key box alone.
+			Image saved = Program.Run(() => box.Image);
+			Program.Xdotool("key F6");
+			Assert.Same(saved, Program.Run(() => box.Image));
 
 			Program.Click(button);
 			Assert.True(Program.WaitFor(() => form.IsDisposed && @global.interceptKeys.cat_lock_enabled));
