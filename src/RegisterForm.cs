@@ -146,10 +146,7 @@ namespace CatLock {
 			}
 			Image previous = box.Image;
 			box.Image = img;
-			if (previous != null)
-			{
-				previous.Dispose();
-			}
+			previous.Dispose();
 		}
 
 		private void updateTextBox(Keys key) 
