@@ -6,23 +6,24 @@ namespace CatLock
 {
 	/// <summary>
 	/// The frames of the cat animation, the PNG files of the cat folder beside the program, in name
-	/// order. Each frame is loaded when asked for and not kept.
+	/// order. The frames are loaded once and handed out in turn, so callers must not dispose them.
 	/// </summary>
 	public class ImageManager
 	{
-		private string[] frames;
+		private Bitmap[] frames;
 		private int nextFrame = 0;
 
 		public ImageManager()
 		{
 			string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cat");
-			frames = Directory.GetFiles(folder, "*.png");
-			Array.Sort(frames, StringComparer.Ordinal);
+			string[] files = Directory.GetFiles(folder, "*.png");
+			Array.Sort(files, StringComparer.Ordinal);
+			frames = Array.ConvertAll(files, file => new Bitmap(file));
 		}
 
 		public Bitmap getNextImage()
 		{
-			Bitmap image = new Bitmap(frames[nextFrame]);
+			Bitmap image = frames[nextFrame];
 			nextFrame = (nextFrame + 1) % frames.Length;
 			return image;
 		}

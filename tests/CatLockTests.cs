@@ -127,9 +127,8 @@ namespace CatLock.Tests
 			for (int i = 0; i <= files.Length; i++)
 			{
 				using (Bitmap expected = new Bitmap(files[i % files.Length]))
-				using (Bitmap frame = frames.getNextImage())
 				{
-					Assert.Equal(expected.GetPixel(0, 0), frame.GetPixel(0, 0));
+					Assert.Equal(expected.GetPixel(0, 0), frames.getNextImage().GetPixel(0, 0));
 				}
 			}
 		}
