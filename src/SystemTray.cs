@@ -361,9 +361,9 @@ public class SystemTray : Form
 			
 		}
 		
-		foreach (Cats_Lock_Lock_Screen Screen in lockScreenList)
+		foreach (Cats_Lock_Lock_Screen lockScreen in lockScreenList)
 		{
-			Screen.showScreen();
+			lockScreen.showScreen();
 		}
 	}
 	
@@ -372,9 +372,9 @@ public class SystemTray : Form
 		
 		lockedFlag = false;
 		
-		foreach (Cats_Lock_Lock_Screen Screen in lockScreenList)
+		foreach (Cats_Lock_Lock_Screen lockScreen in lockScreenList)
 		{
-			Screen.Dispose();
+			lockScreen.Dispose();
 		}
 		
 		// The list is replaced so the next lock builds fresh screens from the current monitor
