@@ -40,7 +40,7 @@ public class SystemTray : Form
 		
 		@global.fpsTimer = new System.Windows.Forms.Timer();
 		// 1000/30 = 33.33 ms, and Convert.ToInt32 rounds it to 33, about 30 frames a second.
-		@global.fpsTimer.Interval = System.Convert.ToInt32(((1000.0/30.0)));
+		@global.fpsTimer.Interval = System.Convert.ToInt32(1000.0/30.0);
 		@global.fpsTimer.Start();
 		
 		SystemTray form;
@@ -243,7 +243,7 @@ public class SystemTray : Form
 		Console.WriteLine("SystemTray(): SetVisibleCore(bool value)");
 		// The tray form stays hidden unless allowshowdisplay is set, even when Application.Run
 		// tries to show it.
-		base.SetVisibleCore((allowshowdisplay ? value : allowshowdisplay));
+		base.SetVisibleCore(allowshowdisplay ? value : allowshowdisplay);
 	}
 
 	protected override void Dispose( bool disposing )
