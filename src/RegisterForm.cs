@@ -213,7 +213,7 @@ namespace CatLock {
 				int catWidth = 250;
 				int catHeight = 310;
 				// The 250x310 cat is drawn against the right edge, with its bottom 37 px above the
-				// form's bottom edge, e.g. at (434, 210) on the 684x520 window.
+				// form's bottom edge, e.g. at (434, 173) on the 684x520 window.
 				e.Graphics.DrawImage(cat, this.Width - catWidth, this.Height - catHeight - 37, catWidth, catHeight);
 		}
 

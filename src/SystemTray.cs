@@ -241,8 +241,8 @@ public class SystemTray : Form
 	protected override void SetVisibleCore(bool value)
 	{
 		Console.WriteLine("SystemTray(): SetVisibleCore(bool value)");
-		// The tray form stays hidden unless allowshowdisplay is set, even when Application.Run
-		// tries to show it.
+		// The tray form stays hidden unless allowshowdisplay is set, even when something tries to
+		// show it.
 		base.SetVisibleCore(allowshowdisplay ? value : allowshowdisplay);
 	}
 
